@@ -16,7 +16,7 @@ public class Client
     public static Client instance;
     public static int dataBufferSize = 4096;
 
-    public string ip = "203.0.113.10";
+    public string ip = Torrodex.Properties.Settings.Default.ServerIP;
     public int port = 26950;
     public int myId = 0;
     public TCP tcp;
@@ -94,20 +94,20 @@ public class Client
         packetHandlers = new Dictionary<int, PacketHandler>()
         {
             { (int)ServerPackets.welcome, ClientHandle.welcome },
-            { (int)ServerPackets.searchQuerryResult, ClientHandle.receivesearchqueerryresut },
-            { (int)ServerPackets.playSong, ClientHandle.playSong },
-            { (int)ServerPackets.songData, ClientHandle.receiveSongData },
-            { (int)ServerPackets.PartyUpdated, ClientHandle.receivePartyUpdated },
-            { (int)ServerPackets.PartyCreated, ClientHandle.receivePartyCreated },
-            { (int)ServerPackets.PartyJoined, ClientHandle.receivedPartyJoined },
-            { (int)ServerPackets.PartyLeft, ClientHandle.receivedPartyLeft },
-            { (int)ServerPackets.PartySongUpdate, ClientHandle.receivePartySongUpdate },
-            { (int)ServerPackets.PartyCueUpdate, ClientHandle.receivePartyCueUpdate },
+            { (int)ServerPackets.sendsearchqueerryresut, ClientHandle.receivesearchqueerryresut },
+            { (int)ServerPackets.playsong, ClientHandle.playSong },
+            { (int)ServerPackets.sendsongdata, ClientHandle.receiveSongData },
+            { (int)ServerPackets.partyupdated, ClientHandle.receivePartyUpdated },
+            { (int)ServerPackets.partycreated, ClientHandle.receivePartyCreated },
+            { (int)ServerPackets.partyjoined, ClientHandle.receivedPartyJoined },
+            { (int)ServerPackets.partyleft, ClientHandle.receivedPartyLeft },
+            { (int)ServerPackets.partysongupdate, ClientHandle.receivePartySongUpdate },
+            { (int)ServerPackets.partycueupdate, ClientHandle.receivePartyCueUpdate },
             { (int)ServerPackets.play, ClientHandle.receivedPlay },
             { (int)ServerPackets.pause, ClientHandle.receivedPause },
-            { (int)ServerPackets.updateFriendlist, ClientHandle.receiveupdatefriendlist },
-            { (int)ServerPackets.responeAddFriend, ClientHandle.receiveAddFriendResult },
-            { (int)ServerPackets.inviteToParty, ClientHandle.receiveInviteToParty},
+            { (int)ServerPackets.updatefrienlist, ClientHandle.receiveupdatefriendlist },
+            { (int)ServerPackets.addFriendResult, ClientHandle.receiveAddFriendResult },
+            { (int)ServerPackets.invitetoparty, ClientHandle.receiveInviteToParty},
 
 
         };

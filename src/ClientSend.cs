@@ -2,7 +2,7 @@ using Torrodex;
 using LanvonexUniversalLib.Logging;
 
 /// <summary>
-/// Each packet starts with its ClientsPackets id, then its fields in the order the server reads
+/// Each packet starts with its ClientPackets id, then its fields in the order the server reads
 /// them. The length is added last, when it is sent.
 /// </summary>
 public class ClientSend
@@ -33,18 +33,18 @@ public class ClientSend
 
         // The using block disposes the packet after SendTCPData returns; the bytes were taken with
         // ToArray before that.
-        using (Packet _packet = new Packet((int)ClientsPackets.welcomeReceived))
+        using (Packet _packet = new Packet((int)ClientPackets.welcomeReceived))
         {
             _packet.Write(Client.instance.myId);
             _packet.Write(Me.Username);
-            _packet.Write(Me.LanvonexID);
+            _packet.Write(Me.NiloxID);
             SendTCPData(_packet);
         }
     }
     public static void Disconnect()
     {
         Log.Networking($"Sending 'Disconnect'()");
-        using (Packet _packet = new Packet((int)ClientsPackets.Disconnect))
+        using (Packet _packet = new Packet((int)ClientPackets.disconnect))
         {
             _packet.Write(Client.instance.myId);
             SendTCPData(_packet);
@@ -54,7 +54,7 @@ public class ClientSend
     public static void searchQuerry(string querry)
     {
         Log.Networking("Sending 'searchQuerry' querry(" + querry + ")");
-        using (Packet _packet = new Packet((int)ClientsPackets.searchquerry))
+        using (Packet _packet = new Packet((int)ClientPackets.searchquerry))
         {
             _packet.Write(querry);
             SendTCPData(_packet);
@@ -70,7 +70,7 @@ public class ClientSend
             return;
         }
         Log.Networking("Sending 'addsong' url(" + url + ")");
-        using (Packet _packet = new Packet((int)ClientsPackets.addsong))
+        using (Packet _packet = new Packet((int)ClientPackets.addsong))
         {
             _packet.Write(url);
             SendTCPData(_packet);
@@ -81,7 +81,7 @@ public class ClientSend
     {
         
         Log.Networking("Sending 'requestSong'("+song.title+")");
-        using (Packet _packet = new Packet((int)ClientsPackets.requestSong))
+        using (Packet _packet = new Packet((int)ClientPackets.requestsong))
         {
             // Only the id is sent; the title is used just for the log.
             _packet.Write(song.id);
@@ -92,7 +92,7 @@ public class ClientSend
     public static void requestSongData(int id)
     {
         Log.Networking($"Sending 'requestSongData' id({id})");
-        using (Packet _packet = new Packet((int)ClientsPackets.requestsongdata))
+        using (Packet _packet = new Packet((int)ClientPackets.requestsongdata))
         {
             _packet.Write(id);
             SendTCPData(_packet);
@@ -102,7 +102,7 @@ public class ClientSend
     public static void createParty()
     {
         Log.Networking($"Sending 'createParty");
-        using (Packet _packet = new Packet((int)ClientsPackets.createParty))
+        using (Packet _packet = new Packet((int)ClientPackets.createparty))
         {
             // Fixed text fills the body. No party settings are sent.
             _packet.Write("Nothing to say");
@@ -113,7 +113,7 @@ public class ClientSend
     public static void joinParty(int partyID)
     {
         Log.Networking($"Sending 'joinParty({partyID})");
-        using (Packet _packet = new Packet((int)ClientsPackets.joinParty))
+        using (Packet _packet = new Packet((int)ClientPackets.joinparty))
         {
             _packet.Write(partyID);
             SendTCPData(_packet);
@@ -123,7 +123,7 @@ public class ClientSend
     public static void leaveParty(int partyID)
     {
         Log.Networking($"Sending 'leaveParty({partyID})");
-        using (Packet _packet = new Packet((int)ClientsPackets.leaveParty))
+        using (Packet _packet = new Packet((int)ClientPackets.leaveparty))
         {
             _packet.Write(partyID);
             SendTCPData(_packet);
@@ -133,7 +133,7 @@ public class ClientSend
     public static void sendGetCue(int partyID)
     {
         Log.Networking($"Sending 'sendGetCue({partyID})");
-        using (Packet _packet = new Packet((int)ClientsPackets.partycuerequest))
+        using (Packet _packet = new Packet((int)ClientPackets.getpartycue))
         {
             _packet.Write(partyID);
             SendTCPData(_packet);
@@ -143,7 +143,7 @@ public class ClientSend
     public static void play()
     {
         Log.Networking($"Sending 'play");
-        using (Packet _packet = new Packet((int)ClientsPackets.play))
+        using (Packet _packet = new Packet((int)ClientPackets.play))
         {
             // The packet id alone names the command. The text is fixed filler, the same pattern
             // used by pause and next.
@@ -154,7 +154,7 @@ public class ClientSend
     public static void pause()
     {
         Log.Networking($"Sending 'pause");
-        using (Packet _packet = new Packet((int)ClientsPackets.pause))
+        using (Packet _packet = new Packet((int)ClientPackets.pause))
         {
             _packet.Write("pause");
             SendTCPData(_packet);
@@ -163,7 +163,7 @@ public class ClientSend
     public static void next()
     {
         Log.Networking($"Sending 'next");
-        using (Packet _packet = new Packet((int)ClientsPackets.next))
+        using (Packet _packet = new Packet((int)ClientPackets.next))
         {
             _packet.Write("next");
             SendTCPData(_packet);
@@ -172,7 +172,7 @@ public class ClientSend
     public static void skip(float percentage)
     {
         Log.Networking($"Sending 'skip' percentage({percentage})");
-        using (Packet _packet = new Packet((int)ClientsPackets.skip))
+        using (Packet _packet = new Packet((int)ClientPackets.skip))
         {
             // The float goes before the text, so the server must read it first.
             _packet.Write(percentage);
@@ -184,7 +184,7 @@ public class ClientSend
     public static void sendUpdateFriendlist()
     {
         Log.Networking($"Sending 'sendUpdateFriends");
-        using (Packet _packet = new Packet((int)ClientsPackets.requestupdatefriendlist))
+        using (Packet _packet = new Packet((int)ClientPackets.requestupdatefrienlist))
         {
             _packet.Write("Nothing to say");
             SendTCPData(_packet);
@@ -194,7 +194,7 @@ public class ClientSend
     public static void sendAddFriend(string username)
     {
         Log.Networking($"Sending 'sendAddFriend  username("+username+")");
-        using (Packet _packet = new Packet((int)ClientsPackets.requestaddfriend))
+        using (Packet _packet = new Packet((int)ClientPackets.addFriend))
         {
             _packet.Write(username);
             SendTCPData(_packet);
@@ -204,7 +204,7 @@ public class ClientSend
     public static void sendInviteToParty(string username)
     {
         Log.Networking($"Sending 'sendInviteToParty username(" + username + ")");
-        using (Packet _packet = new Packet((int)ClientsPackets.InviteToParty))
+        using (Packet _packet = new Packet((int)ClientPackets.inviteFriendToParty))
         {
             _packet.Write(username);
             // Invites are addressed by username, not by user id.

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using NAudio.Wave;
 using NAudio.Wave.SampleProviders;
-using NiloxUniversalLib.Logging;
+using LanvonexUniversalLib.Logging;
 
 namespace Torrodex
 {
@@ -43,7 +43,7 @@ namespace Torrodex
         /// Set a new song to play.
         /// </summary>
         /// <param name="song">Object of Song.</param>
-        public void setSong(Song song)
+        public void setSong(global::Song song)
         {
             // Everything from the previous song is released before the new stream is opened, so
             // only one output exists at a time.
@@ -148,7 +148,7 @@ namespace Torrodex
         /// <param name="starsecond">The starting second</param>
         /// <param name="song">The song object</param>
         /// <returns>Returns the current time spot.</returns>
-        public long Skip(double starsecond, Song song)
+        public long Skip(double starsecond, global::Song song)
         {
             if (wave != null)
             {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using NiloxUniversalLib.FIleManipulation;
-using NiloxUniversalLib.Logging;
+using LanvonexUniversalLib.Logging;
 using Torrodex.UI;
 using System.Windows.Forms;
 

@@ -20,7 +20,7 @@ namespace Torrodex
         private DataGridViewTextBoxColumn author;
         private DataGridViewTextBoxColumn duration;
         private DataGridViewButtonColumn play;
-        public List<Song> currentlist = new List<Song>();
+        public List<global::Song> currentlist = new List<global::Song>();
         private IContainer components = null;
 
         public Search()
@@ -35,14 +35,14 @@ namespace Torrodex
             ClientSend.searchQuerry(tbsearch.Text);
         }
 
-        public void updateSearchresult(List<Song> result)
+        public void updateSearchresult(List<global::Song> result)
         {
             dataGridView1.Rows.Clear();
             // Copy the result so that grid rows and currentlist stay in the same order even if the
             // caller changes its list later. A null result throws here.
             currentlist = result.ToArray().ToList();
 
-            foreach (Song song in result)
+            foreach (global::Song song in result)
             {
                 dataGridView1.Rows.Add(song.title,song.author,song.duration);
             }

@@ -7,6 +7,8 @@ using System.Threading.Tasks;
 
 namespace Torrodex.Audio
 {
+    using Song = global::Song;
+
     public class SongPlayer
     {
 
@@ -137,7 +139,7 @@ namespace Torrodex.Audio
             if (ap.wave == null)
             {
                 Log.Warning("no wave");
-                ap.Clear();
+                ap.Dispose();
                 ap.setSong(currentsong);
             }//если трека нет то придется создавать его
 

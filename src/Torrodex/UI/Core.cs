@@ -1,4 +1,4 @@
-using NiloxUniversalLib.Logging;
+using LanvonexUniversalLib.Logging;
 using System;
 using System.ComponentModel;
 using System.Drawing;
