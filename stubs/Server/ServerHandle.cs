@@ -94,14 +94,16 @@ public class ServerHandle
             return;
         }
 
-        _party.cue.Add(_song);
         bool _startsNow = _party.current == null;
         if (_startsNow)
         {
-            _party.cue.Remove(_song);
             _party.current = _song;
             _party.second = 0;
             _party.playing = true;
+        }
+        else
+        {
+            _party.cue.Add(_song);
         }
         Server.Log($"{_client.Name} requests song {_song.id} ({_song.title}) in party {_party.id}" + (_startsNow ? ", playing it now" : ", added to the cue"));
         ServerSend.SongData(_party.members, _song, _startsNow);
