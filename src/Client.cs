@@ -82,6 +82,7 @@ public class Client
             ClientSend.Disconnect();
             isConnected = false;
             tcp.socket.Close();
+            udp.socket?.Close();
             Log.Info("Disconnected from server.");
         }
     }
@@ -153,6 +154,7 @@ public class Client
 
                 if (result == DialogResult.Retry)
                 {
+                    socket.Close();
                     UI.Core.instance.client.ConnectToServer();
                 }
 

@@ -8,17 +8,17 @@ using System.Xml.Serialization;
 public class Song
 {
     [XmlElement("id")]
-    public int id { get; private set; }
+    public int id { get; set; }
     [XmlElement("title")]
-    public string title { get; private set; }
+    public string title { get; set; }
     [XmlElement("author")]
-    public string author { get; private set; }
+    public string author { get; set; }
     [XmlElement("location")]
     public string location { get; set; }
     [XmlElement("url")]
-    public string url { get; private set; }
+    public string url { get; set; }
     [XmlElement("duration")]
-    public Int32 duration { get; private set; }
+    public Int32 duration { get; set; }
     public bool hasdata { 
         get {
             // A song counts as loaded only once setData has given it at least one byte.
@@ -39,7 +39,7 @@ public class Song
     /// <summary>
     /// Starts as an empty array, so hasdata can be read before any data arrives.
     /// </summary>
-    public byte[] data { get; private set; } = { };
+    public byte[] data { get; set; } = { };
     public bool downloading = false;
 
     public Song(int id, string title, string author, int duration,string location ,string url) {

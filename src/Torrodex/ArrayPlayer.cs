@@ -30,10 +30,10 @@ namespace Torrodex
         /// </summary>
         public void Dispose()
         {
-            ms?.Dispose();
-            ms = null;
             wave?.Dispose();
             wave = null;
+            ms?.Dispose();
+            ms = null;
             mp3FileReader?.Dispose();
             mp3FileReader = null;
         }

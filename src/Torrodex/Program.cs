@@ -10,8 +10,8 @@ namespace Torrodex
         [STAThread]
         static void Main(string[] args)
         {
-            // The icon path is built from the working directory, not the executable's folder.
-            IconChanger.SetConsoleIcon(Directory.GetCurrentDirectory() + "\\Torrodex.ico");
+            // The icon lies next to the executable, whatever the working directory is.
+            IconChanger.SetConsoleIcon(Application.StartupPath + "\\Torrodex.ico");
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);

@@ -6,15 +6,15 @@ namespace Torrodex
     public class Song
     {
         [XmlElement("title")]
-        public string title { get; private set; }
+        public string title { get; set; }
         [XmlElement("author")]
-        public string author { get; private set; }
+        public string author { get; set; }
         [XmlElement("location")]
-        public string location { get; private set; }
+        public string location { get; set; }
         [XmlElement("url")]
-        public string url { get; private set; }
+        public string url { get; set; }
         [XmlElement("duration")]
-        public int duration { get; private set; }
+        public int duration { get; set; }
 
         /// <summary>
         /// XmlSerializer writes this public read-write array as base64 text under the element name

@@ -1,5 +1,7 @@
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 using NAudio.Wave;
 using Torrodex.UI;
 using Xunit;
@@ -37,6 +39,24 @@ namespace Torrodex.Tests
         private static void Invoke(object target, string handler, params object[] args)
         {
             target.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+        }
+
+        private static T RoundTrip<T>(T value)
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            StringWriter writer = new StringWriter();
+            serializer.Serialize(writer, value);
+            return (T)serializer.Deserialize(new StringReader(writer.ToString()));
+        }
+
+        [Fact]
+        public void Songs_KeepTheirFields_ThroughXmlSerializer()
+        {
+            global::Song song = RoundTrip(new global::Song(7, "Sine Song", "Tester", 30, "cache", url));
+            Assert.Equal(new object[] { 7, "Sine Song", "Tester", 30, "cache", url }, new object[] { song.id, song.title, song.author, song.duration, song.location, song.url });
+
+            Torrodex.Song other = RoundTrip(new Torrodex.Song("Sine Song", "Tester", 30, "cache", url));
+            Assert.Equal(new object[] { "Sine Song", "Tester", 30, "cache", url }, new object[] { other.title, other.author, other.duration, other.location, other.url });
         }
 
         [Fact]

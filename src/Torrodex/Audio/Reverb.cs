@@ -105,9 +105,7 @@ namespace Torrodex.Audio
 
             wasapiOut = new WasapiOut(AudioClientShareMode.Shared, 0);
 
-            // The sample rate is fixed at 44000 whatever the device format is, so the real cutoff
-            // shifts when the device runs at another rate.
-            filter = BiQuadFilter.HighPassFilter(44000, cutoff, 1);
+            filter = BiQuadFilter.HighPassFilter(waveIn.WaveFormat.SampleRate, cutoff, 1);
             wasapiOut.Init(volumeProvider);
             wasapiOut.Play();
             waveIn.StartRecording();
@@ -121,21 +119,23 @@ namespace Torrodex.Audio
                 for (int i = 0; i < e.BytesRecorded; i += 4)
                 {
                     // Destroy can null the filter while a capture callback is still running, so
-                    // samples pass through unfiltered rather than throwing.
-                    if (filter == null) continue;
+                    // it is read once, and samples pass through unfiltered rather than throwing.
+                    BiQuadFilter f = filter;
+                    if (f == null) continue;
                     // Convert to 32-bit float
 
-                    byte[] bbyte = BitConverter.GetBytes(filter.Transform(BitConverter.ToSingle(e.Buffer, i)));
+                    byte[] bbyte = BitConverter.GetBytes(f.Transform(BitConverter.ToSingle(e.Buffer, i)));
                     Buffer.BlockCopy(bbyte, 0, e.Buffer, i, 4);
                 }
 
                 // Same race as above: after Destroy the samples are dropped instead of queued.
-                if (bufferedWaveProvider != null && volumeProvider != null)
+                BufferedWaveProvider buffered = bufferedWaveProvider;
+                VolumeSampleProvider volume = volumeProvider;
+                if (buffered != null && volume != null)
                 {
-                    bufferedWaveProvider.AddSamples(e.Buffer, 0, e.BytesRecorded);
-                    // Gain is 0.8 times intensity, so the default of 100 gives a gain of 80, and
-                    // only an intensity of 1.25 gives unity.
-                    volumeProvider.Volume = 0.8f * intensity;
+                    buffered.AddSamples(e.Buffer, 0, e.BytesRecorded);
+                    // Intensity is a percentage: the default of 100 gives a gain of 0.8.
+                    volume.Volume = 0.8f * intensity / 100;
                 }
 
              
