@@ -1,6 +1,5 @@
 using Torrodex.UI;
 using System;
-using System.IO;
 using System.Windows.Forms;
 
 namespace Torrodex
