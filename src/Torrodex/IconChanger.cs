@@ -34,8 +34,8 @@ namespace Torrodex
             // the handle is then zero.
             IntPtr windowHandle = Process.GetCurrentProcess().MainWindowHandle;
             // The same icon is sent with wParam 0 and wParam 1 so that both icon sizes are set.
-            IntPtr resultBig = SendMessage(windowHandle, (int)WinMessages.SETICON, 0, icon.Handle);
-            IntPtr resultSmall = SendMessage(windowHandle, (int)WinMessages.SETICON, 1, icon.Handle);
+            SendMessage(windowHandle, (int)WinMessages.SETICON, 0, icon.Handle);
+            SendMessage(windowHandle, (int)WinMessages.SETICON, 1, icon.Handle);
         }
     }
 }

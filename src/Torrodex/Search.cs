@@ -40,7 +40,7 @@ namespace Torrodex
             dataGridView1.Rows.Clear();
             // Copy the result so that grid rows and currentlist stay in the same order even if the
             // caller changes its list later. A null result throws here.
-            currentlist = result.ToArray().ToList();
+            currentlist = result.ToList();
 
             foreach (global::Song song in result)
             {

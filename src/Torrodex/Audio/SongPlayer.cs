@@ -161,19 +161,11 @@ namespace Torrodex.Audio
         }
         private void Correct(int duration, int second)
         {
-            // Both values are fractions of the song, for example second 30 of 120 gives 0.25.
+            // The server's position as a fraction of the song, for the log; for example second 30
+            // of 120 gives 0.25.
             double mustbe = (double)second / duration;
-            double playernow = (ap.mp3FileReader.CurrentTime.TotalSeconds) / currentsong.duration;
 
-
-            double differencebetween = mustbe - playernow;
-            if (differencebetween < 0)
-            {
-                differencebetween *= -1;
-            }
-
-            // Only this absolute gap in seconds decides a seek; the fraction gap above is computed
-            // but never read.
+            // Only this absolute gap in seconds decides a seek.
             double difference = (ap.mp3FileReader.CurrentTime.TotalSeconds) - second;
             if (difference < 0)
             {
@@ -184,7 +176,7 @@ namespace Torrodex.Audio
             if (difference > SongHandler.maxdifference)
             {
                 //вернуть разницу в секундах
-                long sm = Skip(second, currentsong);
+                Skip(second, currentsong);
 
                 // Resumes after the seek, so a paused player starts playing again.
                 Resume();
