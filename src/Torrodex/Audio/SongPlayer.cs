@@ -153,8 +153,8 @@ namespace Torrodex.Audio
 
 
 
-            // Fails with a divide by zero when duration is 0, because the result is converted to
-            // an int.
+            // Throws an OverflowException when duration is 0: the quotient is then infinite or NaN,
+            // which no int can hold.
             Core.window.setSongPercentage(Convert.ToInt32((double)second / duration * 100));
             Core.window.lbsongtitle.Text = currentsong.title + " - " + currentsong.author + $" ({currentsong.duration}s)";
 
